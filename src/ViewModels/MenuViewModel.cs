@@ -1,0 +1,9 @@
+namespace PAS_901.ViewModels
+{
+    public class MenuViewModel : BaseViewModel
+    {
+        public MenuViewModel()
+        {
+        }
+    }
+}
