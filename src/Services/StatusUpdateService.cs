@@ -46,6 +46,7 @@ namespace PAS_901.Services
                 UpdateStatusWorker(_cancellationTokenSource.Token);
             });
 
+            StatusUpdateThread.IsBackground = true;
             StatusUpdateManualResetEvent.Reset();
             StatusUpdateThread.Start();
         }

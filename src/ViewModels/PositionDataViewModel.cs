@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows;
-using PAS_901.Communication;
 using PAS_901.Services;
 using PAS_901.Stores;
 using PAS_901.Views;

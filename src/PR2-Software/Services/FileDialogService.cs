@@ -12,11 +12,11 @@ namespace PAS_901.Services
 
         public TObject FileObject { get; private set; }
 
-        public FileDialogService(string fileTypeFilter, string fileTypeExtension = null, TObject fileObject = default)
+        public FileDialogService(string fileFilter, string fileExtension = null, TObject fileObject = default)
         {
-            this._filter = fileTypeFilter;
-            if (fileTypeExtension != null)
-                this._defaultExt = fileTypeExtension.ToLower();
+            this._filter = fileFilter;
+            if (fileExtension != null)
+                this._defaultExt = fileExtension.ToLower();
             if (fileObject != null)
                 this.FileObject = fileObject;
         }

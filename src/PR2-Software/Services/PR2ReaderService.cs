@@ -140,10 +140,10 @@ namespace PAS_901.Services
             bool isCommutationDirectionReversed = false;
             bool isCommutationPolarityInverted = false;
 
-            if (byte.TryParse(abzSignal, out byte fmModelAbzsignal))
+            if (byte.TryParse(abzSignal, System.Globalization.NumberStyles.HexNumber, null, out byte fmModelAbzsignal))
                 _fmModelAbzSignals = fmModelAbzsignal;
 
-            if (byte.TryParse(uvwSignal, out byte fmModelUvwsignal))
+            if (byte.TryParse(uvwSignal, System.Globalization.NumberStyles.HexNumber, null, out byte fmModelUvwsignal))
                 _fmModelUvwSignals = fmModelUvwsignal;
 
             ConfigurationModel config = null;

@@ -1,7 +1,6 @@
 using System;
 using PAS_901.Models;
 using PAS_901.Stores;
-using PAS_901.Commands;
 using PAS_901.Utilities;
 using PAS_901.Services;
 using System.Windows;

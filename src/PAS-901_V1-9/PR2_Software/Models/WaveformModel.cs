@@ -78,7 +78,8 @@ namespace PAS_901.Models
             Z5, 
             Z6, 
             Z7, 
-            Z8
+            Z8,
+            Invalid
         }
         #endregion
 

@@ -1,4 +1,5 @@
-using EPC.PR2IO;
+using MIDEVIO;
+using static MIDEVIO.PR2IO;
 using PAS_901.Models;
 using PAS_901.Services;
 using PAS_901.Stores;
@@ -421,7 +422,7 @@ namespace PAS_901.ViewModels
                 }
                 ReadDiagBits();
                 _pr2Device.PR2IO.ProgrammerClose();
-                _analyzeViewModel.StartCount((int)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
+                _analyzeViewModel.StartCount((uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
                             _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode,
                             _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity);
                 AwaitReady(_calibrationSelection);
@@ -521,11 +522,11 @@ namespace PAS_901.ViewModels
             _timer.Stop();
             _timer.Elapsed -= OnTimerElapsed;
             _timer.Close();
-            _pr2Device.PR2IO.SetPower(EPC.PR2IO.POWER.OFF);
+            _pr2Device.PR2IO.SetPower(PR2IO.POWER.OFF);
             _pr2Device.PR2IO.ProgrammerClose();
             if (!isClosing)
             {
-                _analyzeViewModel.StartCount((int)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
+                _analyzeViewModel.StartCount((uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
                         _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode,
                         _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity);
                 IsAborted = false;
@@ -582,7 +583,7 @@ namespace PAS_901.ViewModels
             if (tryAgain)
             {
                 _pr2Device.PR2IO.ProgrammerClose();
-                _analyzeViewModel.StartCount((int)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
+                _analyzeViewModel.StartCount((uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
                     _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode,
                     _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity);
                 AwaitReady(_calibrationSelection);
@@ -598,7 +599,7 @@ namespace PAS_901.ViewModels
             {
                 if (_pr2Device.PR2IO.ProgrammerClose())
                 {
-                    _analyzeViewModel.StartCount((int)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
+                    _analyzeViewModel.StartCount((uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
                         _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode,
                         _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity);
                 }

@@ -1,4 +1,5 @@
-using EPC.PR2IO;
+using MIDEVIO;
+using static MIDEVIO.PR2IO;
 using PAS_901.Models;
 using PAS_901.Services;
 using PAS_901.Stores;

@@ -1,0 +1,39 @@
+using PAS_901.Models;
+using PAS_901.ViewModels;
+using System.Threading;
+using Xunit;
+
+namespace PAS_901.Tests
+{
+    public class ConnectTests
+    {
+        [Fact]
+        public void ConnectReadsTheEncoderAndStartsCounting()
+        {
+            Device device = new Device();
+            MainViewModel main = device.CreateMainViewModel();
+
+            main.ConnectDeviceCommand.Execute(null);
+            try
+            {
+                DeviceModel encoder = device.DeviceStore.ConnectedDevice;
+                Assert.True(main.IsDeviceConnected);
+                Assert.Equal("PAS-901-D-1-8174-DTX-YYY", encoder.OrderCode);
+                Assert.Equal("PAS", encoder.ModelNumber);
+                Assert.Equal("901000123", encoder.SerialNumber);
+                Assert.Equal(1024u, encoder.Configuration.CyclesPerRevolution);
+                Assert.Equal(WaveformModel.WaveformCode.A5, encoder.Configuration.Waveform.SelectedWaveformCode);
+                Assert.Equal(25.0, encoder.Status.Temperature);
+                Assert.Equal(1.0, encoder.Calibration.AnalogGain);
+                Assert.True(main.AnalyzeViewModel.IsActiveView);
+
+                Thread.Sleep(500);
+                Assert.InRange(main.AnalyzeViewModel.RPM.Value, 100, 140);
+            }
+            finally
+            {
+                main.AnalyzeViewModel.StopCount();
+            }
+        }
+    }
+}
