@@ -35,5 +35,22 @@ namespace PAS_901.Tests
                 main.AnalyzeViewModel.StopCount();
             }
         }
+
+        [Fact]
+        public void SignalMasksAreReadAsHex()
+        {
+            Device device = new Device();
+            device.PR2IO.AbzSignals = 0x0B;
+            device.PR2IO.UvwSignals = 0x0A;
+            MainViewModel main = device.CreateMainViewModel();
+
+            main.ConnectDeviceCommand.Execute(null);
+            main.AnalyzeViewModel.StopCount();
+
+            ConfigurationModel configuration = device.DeviceStore.ConnectedDevice.Configuration;
+            Assert.Equal(WaveformModel.WaveformCode.A0, configuration.Waveform.SelectedWaveformCode);
+            Assert.True(configuration.HasCommutation);
+            Assert.False(main.IsTeachIndexEnabled);
+        }
     }
 }

@@ -40,10 +40,11 @@ namespace PAS_901.Services
         public void StartThread()
         {
             _cancellationTokenSource = new CancellationTokenSource();
+            CancellationToken cancellationToken = _cancellationTokenSource.Token;
 
             StatusUpdateThread = new Thread(() =>
             {
-                UpdateStatusWorker(_cancellationTokenSource.Token);
+                UpdateStatusWorker(cancellationToken);
             });
 
             StatusUpdateThread.IsBackground = true;
