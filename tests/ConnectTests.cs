@@ -11,9 +11,7 @@ namespace PAS_901.Tests
         public void ConnectReadsTheEncoderAndStartsCounting()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-
-            main.ConnectDeviceCommand.Execute(null);
+            MainViewModel main = device.Connect();
             try
             {
                 DeviceModel encoder = device.DeviceStore.ConnectedDevice;
@@ -42,9 +40,7 @@ namespace PAS_901.Tests
             Device device = new Device();
             device.PR2IO.AbzSignals = 0x0B;
             device.PR2IO.UvwSignals = 0x0A;
-            MainViewModel main = device.CreateMainViewModel();
-
-            main.ConnectDeviceCommand.Execute(null);
+            MainViewModel main = device.Connect();
             main.AnalyzeViewModel.StopCount();
 
             ConfigurationModel configuration = device.DeviceStore.ConnectedDevice.Configuration;

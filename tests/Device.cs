@@ -31,10 +31,19 @@ namespace PAS_901.Tests
             Reader.ReadPR2Device();
         }
 
-        public MainViewModel CreateMainViewModel()
+        /// <summary>
+        /// Builds the main view model and connects the encoder with its Connect command, then switches to Program mode if asked.
+        /// </summary>
+        public MainViewModel Connect(bool programMode = false)
         {
-            return new MainViewModel(null, Reader, new CancellationTokenSource(), PR2DeviceStore, DeviceStore,
+            MainViewModel main = new MainViewModel(null, Reader, new CancellationTokenSource(), PR2DeviceStore, DeviceStore,
                 ConfigurationStore, WaveformStore, StatusStore, CalibrationStore, StatusUpdate);
+            main.ConnectDeviceCommand.Execute(null);
+            if (programMode)
+            {
+                main.SwitchModeCommand.Execute(null);
+            }
+            return main;
         }
     }
 }

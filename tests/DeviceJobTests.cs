@@ -16,12 +16,11 @@ namespace PAS_901.Tests
         {
             Device device = new Device();
             device.PR2IO.Temperature = 41.5;
-            MainViewModel main = device.CreateMainViewModel();
+            MainViewModel main = device.Connect();
             AnalyzeViewModel analyze = main.AnalyzeViewModel;
             int countChanges = 0;
             analyze.CountChanged += () => countChanges++;
 
-            main.ConnectDeviceCommand.Execute(null);
             Thread.Sleep(1200);
             analyze.StopCount();
 
@@ -39,10 +38,7 @@ namespace PAS_901.Tests
         public void ProgramModePollsTheStatusUntilAnalyzeModeReturns()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
-
-            main.SwitchModeCommand.Execute(null);
+            MainViewModel main = device.Connect(programMode: true);
             Assert.True(main.ProgramViewModel.IsActiveView);
             Assert.False(main.AnalyzeViewModel.IsActiveView);
             device.PR2IO.Temperature = 60;
@@ -51,7 +47,7 @@ namespace PAS_901.Tests
 
             main.SwitchModeCommand.Execute(null);
             Assert.True(main.AnalyzeViewModel.IsActiveView);
-            Assert.False(device.StatusUpdate.StatusUpdateThread.IsAlive);
+            Assert.True(device.StatusUpdate.StatusUpdateThread.Join(1000));
             Thread.Sleep(300);
             main.AnalyzeViewModel.StopCount();
             Assert.InRange(main.AnalyzeViewModel.RPM.Value, 110, 130);
@@ -63,10 +59,8 @@ namespace PAS_901.Tests
         public void NewSettingsAreProgrammedAndReadBack(QuadDirection direction, IndexPolarity polarity, IndexWidth width, int option, uint cpr, WaveformCode expected)
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
+            MainViewModel main = device.Connect(programMode: true);
             ProgramViewModel program = main.ProgramViewModel;
-            main.ConnectDeviceCommand.Execute(null);
-            main.SwitchModeCommand.Execute(null);
 
             // The selections as the Program panel makes them
             program.QuadratureDirectionSelectionText = program.QuadratureDirectionOptions[direction == QuadDirection.ALeadsB ? 0 : 1];
@@ -96,9 +90,7 @@ namespace PAS_901.Tests
         public void FactoryRestoreBringsTheFactoryConfigurationBack()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
-            main.SwitchModeCommand.Execute(null);
+            MainViewModel main = device.Connect(programMode: true);
             DeviceModel encoder = device.DeviceStore.ConnectedDevice;
             device.PR2IO.SetConfigABZ(PR2IO.CONFIG_TYPE.USER, 500, PR2IO.DIRECTION.REVERSED, PR2IO.GATING.A, PR2IO.POLARITY.ACTIVE_LOW, 0);
 
@@ -117,8 +109,7 @@ namespace PAS_901.Tests
         public void TeachIndexMakesTheShaftPositionTheIndex()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
+            MainViewModel main = device.Connect();
             Thread.Sleep(350);
             device.PR2IO.ShaftRpm = 0;
             Thread.Sleep(200);
@@ -143,9 +134,7 @@ namespace PAS_901.Tests
         public void CommutationSettingsShowTheProgrammedDirectionAndPolarity()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
-            main.SwitchModeCommand.Execute(null);
+            MainViewModel main = device.Connect(programMode: true);
             device.PR2IO.SetConfigUVW(PR2IO.CONFIG_TYPE.USER, 8, PR2IO.DIRECTION.REVERSED, PR2IO.POLARITY.ACTIVE_LOW, 0);
 
             CommutationSettingsViewModel commutation = new CommutationSettingsViewModel(device.DeviceStore, device.ConfigurationStore,
@@ -162,9 +151,7 @@ namespace PAS_901.Tests
         public void DiagnosticsShowTheStatusBitsAndClearThem()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
-            main.SwitchModeCommand.Execute(null);
+            MainViewModel main = device.Connect(programMode: true);
             device.StatusUpdate.StopThread();
             device.StatusUpdate.StatusUpdateManualResetEvent.WaitOne();
             device.PR2IO.DiagWord = 0x021;
@@ -190,8 +177,7 @@ namespace PAS_901.Tests
             Device device = new Device();
             device.PR2IO.OrderCode = "ENG-901-D-1-8174-DTX-YYY";
             device.PR2IO.ShaftRpm = 60;
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
+            MainViewModel main = device.Connect();
             Assert.True(main.IsCalibrationEnabled);
 
             CalibrationViewModel calibration = new CalibrationViewModel(device.DeviceStore, device.CalibrationStore, device.PR2DeviceStore,
@@ -219,9 +205,7 @@ namespace PAS_901.Tests
         public void ExitStopsTheStatusThread()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
-            main.SwitchModeCommand.Execute(null);
+            MainViewModel main = device.Connect(programMode: true);
             Thread statusThread = device.StatusUpdate.StatusUpdateThread;
             Assert.True(statusThread.IsBackground);
 

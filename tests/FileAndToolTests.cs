@@ -58,8 +58,7 @@ namespace PAS_901.Tests
         public void ReportZipsTheDeviceFilesAndDeletesThem()
         {
             Device device = new Device();
-            MainViewModel main = device.CreateMainViewModel();
-            main.ConnectDeviceCommand.Execute(null);
+            MainViewModel main = device.Connect();
             main.AnalyzeViewModel.StopCount();
             List<string> files = new List<string>
             {
