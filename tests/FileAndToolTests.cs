@@ -71,6 +71,7 @@ namespace PAS_901.Tests
             new XmlService<ConfigurationModel>(files[2], device.ConfigurationStore.CurrentConfiguration).WriteXmlFile();
             new XmlService<StatusModel>(files[3], device.StatusStore.CurrentStatus).WriteXmlFile();
             string zipPath = Path.Combine(_directory, "report.zip");
+            File.WriteAllText(zipPath, "an earlier report");
             ZipFileService.ZipFiles(zipPath, files);
 
             Assert.False(files.Any(File.Exists));

@@ -99,6 +99,7 @@ namespace PAS_901.Services
                     dialog.Close();
             };
             viewModel.CloseRequested += handler;
+            dialog.Closed += (sender, e) => viewModel.CloseRequested -= handler;
 
             // set dialog data context
             dialog.DataContext = viewModel;

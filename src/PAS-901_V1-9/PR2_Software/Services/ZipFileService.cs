@@ -13,6 +13,7 @@ namespace PAS_901.Services
         /// <param name="filePaths"></param>
         public static void ZipFiles(string zipFileName, List<string> filePaths)
         {
+            File.Delete(zipFileName);
             ZipArchive zipArchive = ZipFile.Open(zipFileName, ZipArchiveMode.Create);
 
             foreach (string filePath in filePaths)
