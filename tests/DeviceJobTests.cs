@@ -135,6 +135,7 @@ namespace PAS_901.Tests
         {
             Device device = new Device();
             MainViewModel main = device.Connect(programMode: true);
+            Assert.True(main.ShowCommutationSettingsWindowCommand.CanExecute(null));
             device.PR2IO.SetConfigUVW(PR2IO.CONFIG_TYPE.USER, 8, PR2IO.DIRECTION.REVERSED, PR2IO.POLARITY.ACTIVE_LOW, 0);
 
             CommutationSettingsViewModel commutation = new CommutationSettingsViewModel(device.DeviceStore, device.ConfigurationStore,
@@ -144,6 +145,25 @@ namespace PAS_901.Tests
             Assert.True(commutation.IsInverted);
             commutation.Dispose();
             Assert.True(device.StatusUpdate.StatusUpdateThread.IsAlive);
+
+            // A configuration that cannot be read leaves the one read at connect
+            device.StatusUpdate.StopThread();
+            device.StatusUpdate.StatusUpdateManualResetEvent.WaitOne();
+            device.PR2IO.ProgrammerClose();
+            commutation = new CommutationSettingsViewModel(device.DeviceStore, device.ConfigurationStore,
+                device.PR2DeviceStore, device.Reader, device.StatusUpdate, null);
+            Assert.False(commutation.IsReversed);
+            device.PR2IO.ProgrammerOpen(PR2IO.PROTOCOL.Model36R);
+            commutation.Dispose();
+
+            // An encoder without commutation connected after one with it (the Disconnect path ends in WPF calls)
+            main.SwitchModeCommand.Execute(null);
+            main.AnalyzeViewModel.StopCount();
+            main.IsDeviceConnected = false;
+            device.PR2IO.UvwSignals = 0;
+            main.ConnectDeviceCommand.Execute(null);
+            main.SwitchModeCommand.Execute(null);
+            Assert.False(main.ShowCommutationSettingsWindowCommand.CanExecute(null));
             device.StatusUpdate.StopThread();
         }
 

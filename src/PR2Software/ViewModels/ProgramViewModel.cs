@@ -1883,6 +1883,7 @@ namespace PAS_901.ViewModels
             {
                 if (_pr2Device.PR2IO.SetConfigABZ(MIDEVIO.PR2IO.CONFIG_TYPE.USER, cyclesPerRevolution, direction, gating, polarity, offsetABZ))
                 {
+                    bool isCommutationProgrammed = true;
                     if (HasCommutation.Value)
                     {
                         MIDEVIO.PR2IO.DIRECTION commDirection = MIDEVIO.PR2IO.DIRECTION.NORMAL;
@@ -1897,7 +1898,7 @@ namespace PAS_901.ViewModels
                             commPolarity = MIDEVIO.PR2IO.POLARITY.ACTIVE_LOW;
                         }
 
-                        _pr2Device.PR2IO.SetConfigUVW(MIDEVIO.PR2IO.CONFIG_TYPE.USER, phaseInitialization, commDirection, commPolarity, offsetUVW);
+                        isCommutationProgrammed = _pr2Device.PR2IO.SetConfigUVW(MIDEVIO.PR2IO.CONFIG_TYPE.USER, phaseInitialization, commDirection, commPolarity, offsetUVW);
                     }
                     
                     ConfigurationModel configuration = _pr2ReaderService.ReadConfiguration(MIDEVIO.PR2IO.CONFIG_TYPE.USER,
@@ -1911,7 +1912,14 @@ namespace PAS_901.ViewModels
                         UpdateWaveform(_device.ConnectedDevice.Configuration.Waveform);
 
                         RestoreScreen(_device.ConnectedDevice.Configuration.Waveform);
-                        ShowSuccessWindow();
+                        if (isCommutationProgrammed)
+                        {
+                            ShowSuccessWindow();
+                        }
+                        else
+                        {
+                            ShowProgramErrorWindow();
+                        }
                     }
                     else
                     {
@@ -1922,6 +1930,10 @@ namespace PAS_901.ViewModels
                 {
                     ShowProgramErrorWindow();
                 }
+            }
+            else
+            {
+                ShowProgramErrorWindow();
             }
         }
 

@@ -884,6 +884,10 @@ namespace PAS_901.ViewModels
                     {
                         _isCommutationSettingsEnabled = true;
                     }
+                    else
+                    {
+                        _isCommutationSettingsEnabled = false;
+                    }
 
                     InitializeWaveform(_device.ConnectedDevice.Configuration.Waveform);
                     

@@ -4,6 +4,7 @@ namespace PAS_901.Services
     using System;
     using System.ComponentModel;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Windows;
 
     public class DialogCloseRequestedEventArgs : EventArgs
@@ -117,9 +118,11 @@ namespace PAS_901.Services
         {
             Type type = WindowMappings[typeof(TViewModel)];
 
-            CurrentWindow = (Window)Activator.CreateInstance(type);
+            CurrentWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(window => window.DataContext == (object)viewModel)
+                ?? (Window)Activator.CreateInstance(type);
 
             CurrentWindow.DataContext = viewModel;
+            CurrentWindow.Show();
             CurrentWindow.Activate();
         }
 

@@ -66,7 +66,7 @@ namespace PAS_901.ViewModels
             _statusUpdateService.StopThread();
             if (_statusUpdateService.StatusUpdateManualResetEvent.WaitOne())
             {
-                _currentConfiguration = _pr2ReaderService.ReadConfiguration(CONFIG_TYPE.USER, _device.ConnectedDevice.AbzSignals, _device.ConnectedDevice.UvwSignals);
+                _currentConfiguration = _pr2ReaderService.ReadConfiguration(CONFIG_TYPE.USER, _device.ConnectedDevice.AbzSignals, _device.ConnectedDevice.UvwSignals) ?? _configuration.CurrentConfiguration;
             }
             IsReversed = _currentConfiguration.IsCommutationDirectionReversed;
             IsInverted = _currentConfiguration.IsCommutationPolarityInverted;
