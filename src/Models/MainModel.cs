@@ -32,7 +32,7 @@ namespace PAS_901.Models
         /// <summary>
         /// Shows the documentation Uri web page in the default browser.
         /// </summary>
-        public void ShowDucumentationWebPage()
+        public void ShowDocumentationWebPage()
         {
             if (!WebSupport.OpenUri(DocumentationUri))
                 MessageBox.Show("Page cannot be displayed");

@@ -54,7 +54,7 @@ namespace PAS_901.Services
 
         public DeviceModel ReadDeviceInfo()
         {
-            byte  _fmVersionMajor = 0;
+            byte  _fwVersionMajor = 0;
             byte  _fwVersionMinor = 0;
             byte  _fwVersionRelease = 0;
             byte  _fmManufBuildMonth = 0;
@@ -79,19 +79,19 @@ namespace PAS_901.Services
                 return null;
 
             // Parse Model Number out of the order code, i.e. PAS-901-D-1-8174-DTX-YYY -> PAS
-            _fmModelNumber = SetModelNumber(_fmModelOrderCode);
+            _fmModelNumber = ParseModelNumber(_fmModelOrderCode);
 
             bool serialNumberResult = PR2IO.GetSerialNumber(out _fmModelSerialNumber);
 
             if (!serialNumberResult)
                 return null;
 
-            bool versionResult = PR2IO.GetVersion(out _fmVersionMajor, out _fwVersionMinor, out _fwVersionRelease);
+            bool versionResult = PR2IO.GetVersion(out _fwVersionMajor, out _fwVersionMinor, out _fwVersionRelease);
 
             if (!versionResult)
                 return null;
 
-            _fmModelFwVersion = string.Format("{0}.{1}", _fmVersionMajor, _fwVersionMinor);
+            _fmModelFwVersion = string.Format("{0}.{1}", _fwVersionMajor, _fwVersionMinor);
 
             bool manufactureInfoResult = PR2IO.GetManufactureInfo(
                 out _fmManufBuildMonth, out _fmManufBuildYear, out _fmManufBuildDay, out _fmAbzSignals, out _fmUvwSignals);
@@ -122,7 +122,7 @@ namespace PAS_901.Services
 
         public ConfigurationModel ReadConfiguration(PR2IO.CONFIG_TYPE configType, string abzSignal, string uvwSignal)
         {
-            uint _configUvwPeriod = 0;
+            uint _configAbzPeriod = 0;
             uint _configPoles = 0;
 
             PR2IO.DIRECTION _cfgAbzDirection = DIRECTION.NORMAL;
@@ -149,7 +149,7 @@ namespace PAS_901.Services
             ConfigurationModel config = null;
 
             bool abzResult = PR2IO.GetConfigABZ(
-                configType, out _configUvwPeriod, out _cfgAbzDirection, out _cfgAbzGating, out _cfgAbzPolarity, out _configOffsetAbz);
+                configType, out _configAbzPeriod, out _cfgAbzDirection, out _cfgAbzGating, out _cfgAbzPolarity, out _configOffsetAbz);
 
             if (abzResult == false)
                 return null;
@@ -173,7 +173,7 @@ namespace PAS_901.Services
 
             config = new ConfigurationModel()
             {
-                CyclesPerRevolution = _configUvwPeriod,
+                CyclesPerRevolution = _configAbzPeriod,
                 CommutationPolePairs = _configPoles/2,
                 OffsetABZ = _configOffsetAbz,
                 OffsetUVW = _configOffsetUvw,
@@ -329,7 +329,7 @@ namespace PAS_901.Services
         /// </summary>
         /// <param name="orderCode"></param>
         /// <returns></returns>
-        private string SetModelNumber(string orderCode)
+        private string ParseModelNumber(string orderCode)
         {
             string modelNumber = string.Empty;
 

@@ -207,24 +207,24 @@ namespace PAS_901.ViewModels
             IsReady = false;
             IsRunning = false;
             IsAborted = false;
-            int run90MinimumRPM = 100;
+            int minimumRPM = 100;
             switch (mode.ToLower())
             {
                 case "run all":
-                    run90MinimumRPM = 90;
+                    minimumRPM = 90;
                     break;
                 case "analog":
-                    run90MinimumRPM = 75;
+                    minimumRPM = 75;
                     break;
                 case "digital":
-                    run90MinimumRPM = 90;
+                    minimumRPM = 90;
                     break;
                 case "eccentricity":
-                    run90MinimumRPM = 30;
+                    minimumRPM = 30;
                     break;
             }
 
-            CheckReadiness(run90MinimumRPM);
+            CheckReadiness(minimumRPM);
         }
 
         private async void CheckReadiness(int minRPM)

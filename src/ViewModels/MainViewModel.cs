@@ -331,7 +331,7 @@ namespace PAS_901.ViewModels
                 public RelayCommand ShowCommutationSettingsWindowCommand => new RelayCommand(execute => ShowCommutationSettingsWindow(), canExecute => _isCommutationSettingsEnabled && ProgramViewModel.IsActiveView);
 
                 //HelpMenu commands
-                public RelayCommand ShowDocumentationWebPageCommand => new RelayCommand(execute => _mainModel.ShowDucumentationWebPage());
+                public RelayCommand ShowDocumentationWebPageCommand => new RelayCommand(execute => _mainModel.ShowDocumentationWebPage());
                 public RelayCommand ShowSupportWebPageCommand => new RelayCommand(execute => _mainModel.ShowSupportWebPage());
                 public RelayCommand ShowRegistrationWebPageCommand => new RelayCommand(execute => _mainModel.ShowRegistrationWebPage());
                 public RelayCommand ShowAboutWindowCommand => new RelayCommand(execute => _windowService.ShowWindow(_aboutViewModel));
@@ -432,10 +432,10 @@ namespace PAS_901.ViewModels
             /// <summary>
             /// Sets PR2 byte counters based on the input from <see cref="IO"/> class. 
             /// </summary>
-            private void SetByteCount(int TxBytes, int TxErrors)
+            private void SetByteCount(int txBytes, int txErrors)
             {
-                _pr2Device.ConnectedPR2.TxByteCount = TxBytes;
-                _pr2Device.ConnectedPR2.TxErrorCount = TxErrors;
+                _pr2Device.ConnectedPR2.TxByteCount = txBytes;
+                _pr2Device.ConnectedPR2.TxErrorCount = txErrors;
             }
 
             /// <summary>
@@ -511,16 +511,16 @@ namespace PAS_901.ViewModels
             /// </summary>
             private void ShowCalibrationWindow()
             {
-                bool IsAnalyzeView = AnalyzeViewModel.IsActiveView;
+                bool isAnalyzeView = AnalyzeViewModel.IsActiveView;
 
-                if (!IsAnalyzeView)
+                if (!isAnalyzeView)
                 {
                     SwitchMode();
                 }
 
                 if (CalibrationViewModel == null)
                 {
-                    CalibrationViewModel = new CalibrationViewModel(_device, _calibration, _pr2Device, _status, AnalyzeViewModel, _pr2ReaderService, _windowService, IsAnalyzeView);
+                    CalibrationViewModel = new CalibrationViewModel(_device, _calibration, _pr2Device, _status, AnalyzeViewModel, _pr2ReaderService, _windowService, isAnalyzeView);
                     _windowService.ShowWindow(CalibrationViewModel);
                     IsEnabled = false;
                     _windowService.CloseRequested += OnCalibrationCloseRequested;
@@ -804,9 +804,9 @@ namespace PAS_901.ViewModels
                         _pr2Device.PR2IO.SetPullup(PR2IO.PULLUP.OFF);
                     }
 
-                    WaveformModel.WaveformCode WaveformCode = _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode;
-                    WaveformModel.IndexPolarity IndexPolarity = _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity;
-                    switch (WaveformCode)
+                    WaveformModel.WaveformCode waveformCode = _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode;
+                    WaveformModel.IndexPolarity indexPolarity = _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity;
+                    switch (waveformCode)
                     {
                         case WaveformModel.WaveformCode.A0:
                         case WaveformModel.WaveformCode.Q0:
@@ -820,7 +820,7 @@ namespace PAS_901.ViewModels
 
                     uint cyclesPerRevolution = (uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution;
                     
-                    AnalyzeViewModel.StartCount(cyclesPerRevolution, WaveformCode, IndexPolarity);
+                    AnalyzeViewModel.StartCount(cyclesPerRevolution, waveformCode, indexPolarity);
                 }
             }
 

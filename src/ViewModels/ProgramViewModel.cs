@@ -193,7 +193,7 @@ namespace PAS_901.ViewModels
         }
 
         private bool _quadratureSelectionComboBoxIsEnabled;
-        public bool QuardratureSelectionComboBoxIsEnabled
+        public bool QuadratureSelectionComboBoxIsEnabled
         {
             get
             {
@@ -205,7 +205,7 @@ namespace PAS_901.ViewModels
                 if (value != _quadratureSelectionComboBoxIsEnabled)
                 {
                     _quadratureSelectionComboBoxIsEnabled = value;
-                    OnPropertyChanged(nameof(QuardratureSelectionComboBoxIsEnabled));
+                    OnPropertyChanged(nameof(QuadratureSelectionComboBoxIsEnabled));
                 }
             }
         }
