@@ -118,7 +118,7 @@ namespace PAS_901.Services
         {
             Type type = WindowMappings[typeof(TViewModel)];
 
-            CurrentWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(window => window.DataContext == (object)viewModel)
+            CurrentWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(window => window.DataContext == viewModel)
                 ?? (Window)Activator.CreateInstance(type);
 
             CurrentWindow.DataContext = viewModel;

@@ -66,7 +66,7 @@ namespace PAS_901.Utilities
         private void CaptureViewModelWindow<TViewModel>(TViewModel viewModel, string path)
             where TViewModel : BaseViewModel
         {
-            Window openWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(window => window.DataContext == (object)viewModel);
+            Window openWindow = Application.Current.Windows.OfType<Window>().FirstOrDefault(window => window.DataContext == viewModel);
 
             if (openWindow != null)
             {

@@ -312,7 +312,7 @@ namespace PAS_901.ViewModels
                     {
                         await Task.Run(() =>
                         {
-                            isAnalogSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog((uint)_timeout);
+                            isAnalogSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog(_timeout);
                         }, cancellationToken);
                         cancellationToken.ThrowIfCancellationRequested();
                         SetStatusLog("Analog", isAnalogSuccessful, IsAborted);
@@ -345,7 +345,7 @@ namespace PAS_901.ViewModels
                     {
                         await Task.Run(() =>
                         {
-                            isSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog((uint)_timeout);
+                            isSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog(_timeout);
 
                         }, cancellationToken);
                         cancellationToken.ThrowIfCancellationRequested();

@@ -747,11 +747,9 @@ namespace PAS_901.ViewModels
                         PositionDataViewModel = new PositionDataViewModel(AnalyzeViewModel);
                     }
 
-                    List<string> screenshotFiles = new List<string>();
-
                     ScreenshotHelper screenshotHelper = new ScreenshotHelper(_windowService);
-                    screenshotFiles = screenshotHelper.CaptureWindows(windowNames, _aboutViewModel, DiagnosticViewModel,
-                                                                        PositionDataViewModel, directory, fileName, isEventTriggered).Result;
+                    List<string> screenshotFiles = screenshotHelper.CaptureWindows(windowNames, _aboutViewModel, DiagnosticViewModel,
+                                                                                     PositionDataViewModel, directory, fileName, isEventTriggered).Result;
 
                     if(!isEventTriggered)
                         DiagnosticViewModel = null;
