@@ -430,7 +430,7 @@ namespace PAS_901.ViewModels
             private void OnGenerateReportRequested() => GenerateReport(true);
 
             /// <summary>
-            /// Sets PR2 byte counters based on the input from <see cref="IO"/> class. 
+            /// Sets PR2 byte counters based on the input from <see cref="PR2IO"/> class. 
             /// </summary>
             private void SetByteCount(int txBytes, int txErrors)
             {
@@ -661,7 +661,7 @@ namespace PAS_901.ViewModels
             }
 
             /// <summary>
-            /// Invokes the device function <see cref="PR2.TeachIndex"/>.
+            /// Invokes the device function <see cref="PR2IO.TeachIndex"/>.
             /// </summary>
             private void TeachIndex()
             {
@@ -704,7 +704,7 @@ namespace PAS_901.ViewModels
             }
 
             /// <summary>
-            /// Collects informations from the <see cref="PR2"/> device, <see cref="MIDEVIO.AbBusDevice"/> device and combines them into xml file.
+            /// Collects informations from the PR2 device and the encoder through <see cref="PR2IO"/>, and combines them into xml file.
             /// </summary>
             private void GenerateReport(bool isEventTriggered = false)
             {
