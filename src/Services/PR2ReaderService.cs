@@ -44,7 +44,7 @@ namespace PAS_901.Services
             PR2IO.GetHostVersion(out hostMajor, out hostMinor);
             fwVersion = string.Format("{0}.{1}", hostMajor, hostMinor);
 
-            // Upate the store
+            // Update the store
             if (_pr2DeviceStore.ConnectedPR2 == null)
                 _pr2DeviceStore.ConnectedPR2 = new PR2DeviceModel();
 

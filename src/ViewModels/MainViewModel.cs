@@ -299,7 +299,7 @@ namespace PAS_901.ViewModels
                 }
 
                 /// <summary>
-                /// Provides acces to HasRecentConfigList property.
+                /// Provides access to HasRecentConfigList property.
                 /// </summary>
                 public bool HasRecentConfigList
                 {
@@ -842,7 +842,7 @@ namespace PAS_901.ViewModels
             /// </summary>
             private void ConnectDisconnectDevice(bool isConnected)
             {
-                //Connect Action - Performs reading wheather the device is connected or not, and UI appropriate Actions
+                //Connect Action - Performs reading whether the device is connected or not, and UI appropriate Actions
                 if (!isConnected)
                 {
                     // Opens the selected port

@@ -2020,7 +2020,7 @@ namespace PAS_901.ViewModels
         }
         #endregion
 
-        #region Option BLocks
+        #region Option Blocks
 
         private bool ValidateConfiguration(ConfigurationModel configuration)
         {
@@ -2163,7 +2163,7 @@ namespace PAS_901.ViewModels
         }
 #endregion
 
-        //Don't refresh loop until leaving the page, or if Programming is occuring
+        //Don't refresh loop until leaving the page, or if Programming is occurring
         public override void Dispose()
         {
             if (IsActiveView == true)

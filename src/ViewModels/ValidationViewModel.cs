@@ -7,19 +7,19 @@ namespace PAS_901.ViewModels
 {
     /// <summary>
     /// Base validation class 
-    /// The class definition allows us to invoke base class's Implemented methods thats otherwise unreachable.
-    /// When this class gets inherited(using inheritane), the implemention gets cascaded.
+    /// The class definition allows us to invoke base class's Implemented methods that are otherwise unreachable.
+    /// When this class gets inherited(using inheritance), the implementation gets cascaded.
     /// </summary>
     public class ValidationViewModel : BaseViewModel, INotifyDataErrorInfo
     {
         /// <summary>
-        /// Dictionary of list of strings. The string would hold the validtaion results
+        /// Dictionary of list of strings. The string would hold the validation results
         /// </summary>
         private readonly Dictionary<string, List<string>> _errorsByPropertyName = new Dictionary<string, List<string>>();
 
         #region Implemented INotifyDataErrorInfo Method
         /// <summary>
-        /// INotifyDataErrorInfo - Inferface method
+        /// INotifyDataErrorInfo - Interface method
         /// </summary>
         public bool HasErrors { get { return _errorsByPropertyName.Any(); } }
 

@@ -52,7 +52,7 @@ namespace PAS_901.ViewModels
         private const string _waveform43ImageText = "A0";
         #endregion
 
-        #region Waveform Images (URI patches)
+        #region Waveform Images (URI paths)
         private readonly Uri _waveform1Uri = new Uri("/Images/Waveform1.jpg", UriKind.Relative);
         private readonly Uri _waveform2Uri = new Uri("/Images/Waveform2.jpg", UriKind.Relative);
         private readonly Uri _waveform3Uri = new Uri("/Images/Waveform3.jpg", UriKind.Relative);
@@ -108,7 +108,7 @@ namespace PAS_901.ViewModels
         #region Waveform Image Structures
         /// <summary>
         /// Waveform Image Structure
-        /// This struct contains a URI patch to make up a Image source variable and text to display the Waveform Number, for example 'A1'
+        /// This struct contains a URI path to make up a Image source variable and text to display the Waveform Number, for example 'A1'
         /// </summary>
         public readonly struct WaveformImageStruct
         {
