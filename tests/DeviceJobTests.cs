@@ -202,8 +202,12 @@ namespace PAS_901.Tests
 
             CalibrationViewModel calibration = new CalibrationViewModel(device.DeviceStore, device.CalibrationStore, device.PR2DeviceStore,
                 device.StatusStore, main.AnalyzeViewModel, device.Reader, null, true);
+            // The wait for an earlier selection ends when another is made, so only Analog's 75 RPM counts
+            calibration.CalibrationSelection = "Eccentricity";
+            calibration.CalibrationSelection = "Analog";
             Thread.Sleep(2500);
             Assert.StartsWith("Wait", calibration.ProgressText);
+            Assert.False(calibration.IsReady);
             device.PR2IO.ShaftRpm = 120;
             Thread.Sleep(2500);
             Assert.Equal("Ready!", calibration.ProgressText);

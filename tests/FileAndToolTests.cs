@@ -52,6 +52,11 @@ namespace PAS_901.Tests
             Assert.True(loaded.IsCommutationDirectionReversed);
             Assert.Equal(WaveformModel.WaveformCode.W8, loaded.Waveform.SelectedWaveformCode);
             Assert.Equal(WaveformModel.IndexPolarity.LowGoing, loaded.Waveform.SelectedIndexPolarity);
+
+            // A file that is not a configuration fails to load and is left free to be saved over
+            File.WriteAllText(path, "not a configuration");
+            Assert.Throws<InvalidOperationException>(() => new XmlService<ConfigurationModel>(path, new ConfigurationModel()).ReadXmlFile());
+            new XmlService<ConfigurationModel>(path, saved).WriteXmlFile();
         }
 
         [Fact]
@@ -82,6 +87,14 @@ namespace PAS_901.Tests
                 {
                     Assert.Contains("<SerialNumber>901000123</SerialNumber>", reader.ReadToEnd());
                 }
+            }
+
+            // A missing file stops the report; the archive is still closed with the files it holds
+            new XmlService<PR2DeviceModel>(files[0], device.PR2DeviceStore.ConnectedPR2).WriteXmlFile();
+            Assert.Throws<FileNotFoundException>(() => ZipFileService.ZipFiles(zipPath, files));
+            using (ZipArchive zip = ZipFile.OpenRead(zipPath))
+            {
+                Assert.Equal("report_PR2.xml", Assert.Single(zip.Entries).Name);
             }
         }
 

@@ -65,8 +65,8 @@ namespace PAS_901.Services
             CancelEventHandler handler = null;
             handler = (sender, e) =>
             {
-                CurrentWindow.Closing -= handler;
-                CloseRequested?.Invoke(CurrentWindow, e);
+                ((Window)sender).Closing -= handler;
+                CloseRequested?.Invoke(sender, e);
             };
 
             CurrentWindow.Closing += handler;

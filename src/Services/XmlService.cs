@@ -26,12 +26,10 @@ namespace PAS_901.Services
         /// <returns>Returns the Model after reading</returns>
         public TModel ReadXmlFile()
         {
-            StreamReader streamReader = new StreamReader(_filePath);
-
-            Model = (TModel)_xmlSerializer.Deserialize(streamReader);
-
-            streamReader.Close();
-            streamReader.Dispose();
+            using (StreamReader streamReader = new StreamReader(_filePath))
+            {
+                Model = (TModel)_xmlSerializer.Deserialize(streamReader);
+            }
 
             return Model;
         }
@@ -41,12 +39,10 @@ namespace PAS_901.Services
         /// </summary>
         public void WriteXmlFile()
         {
-            TextWriter textWriter = new StreamWriter(_filePath);
-
-            _xmlSerializer.Serialize(textWriter, Model);
-
-            textWriter.Close();
-            textWriter.Dispose();
+            using (TextWriter textWriter = new StreamWriter(_filePath))
+            {
+                _xmlSerializer.Serialize(textWriter, Model);
+            }
         }
 
         /// <summary>

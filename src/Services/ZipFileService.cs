@@ -14,15 +14,14 @@ namespace PAS_901.Services
         public static void ZipFiles(string zipFileName, List<string> filePaths)
         {
             File.Delete(zipFileName);
-            ZipArchive zipArchive = ZipFile.Open(zipFileName, ZipArchiveMode.Create);
-
-            foreach (string filePath in filePaths)
+            using (ZipArchive zipArchive = ZipFile.Open(zipFileName, ZipArchiveMode.Create))
             {
-                string fileName = Path.GetFileName(filePath);
-                zipArchive.CreateEntryFromFile(filePath, fileName);
+                foreach (string filePath in filePaths)
+                {
+                    string fileName = Path.GetFileName(filePath);
+                    zipArchive.CreateEntryFromFile(filePath, fileName);
+                }
             }
-
-            zipArchive.Dispose();
 
             DeleteArchivedFiles(filePaths);
         }

@@ -44,6 +44,7 @@ namespace PAS_901.ViewModels
         private bool _isAborted;
         private bool _isAnalyzeMode;
         private bool _isWaitCanceled;
+        private int _readinessCheck;
         private CancellationTokenSource _cancellationTokenSource;
         private Progress<int> _progress;
         private System.Timers.Timer _timer;
@@ -229,6 +230,7 @@ namespace PAS_901.ViewModels
 
         private async void CheckReadiness(int minRPM)
         {
+            int readinessCheck = ++_readinessCheck;
             int rpm = 0;
             do
             {
@@ -241,7 +243,11 @@ namespace PAS_901.ViewModels
                 ProgressText = "Wait...";
                 await Task.Delay(500);
             }
-            while (Math.Abs(_analyzeViewModel.RPM.Value) <= minRPM);
+            while (readinessCheck == _readinessCheck && Math.Abs(_analyzeViewModel.RPM.Value) <= minRPM);
+            if (readinessCheck != _readinessCheck)
+            {
+                return;
+            }
             rpm = Math.Abs((int)_analyzeViewModel.RPM);
             int timeout;
             if (_pr2Device.PR2IO.ProgrammerOpen(PROTOCOL.Model36R))
@@ -312,7 +318,7 @@ namespace PAS_901.ViewModels
                     {
                         await Task.Run(() =>
                         {
-                            isAnalogSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog(_timeout);
+                            isAnalogSuccessful = _pr2Device.PR2IO.PZCalibrateAnalog(analogTimeout);
                         }, cancellationToken);
                         cancellationToken.ThrowIfCancellationRequested();
                         SetStatusLog("Analog", isAnalogSuccessful, IsAborted);
@@ -559,7 +565,6 @@ namespace PAS_901.ViewModels
         {
             _status.CurrentStatus = _pr2ReaderService.ReadStatus();
             ErrorViewModel errorViewModel = null;
-            bool tryAgain = false;
             if (_status.CurrentStatus != null)
             {
                 if (_status.CurrentStatus.HasAnalogAdjustmentError || _status.CurrentStatus.HasDigitalAdjustmentError)
@@ -572,21 +577,13 @@ namespace PAS_901.ViewModels
                     {
                         errorViewModel = new ErrorViewModel(ErrorViewModel.ErrorType.Calibration_Digital);
                     }
-                    tryAgain = (bool)_windowService.ShowDialog<ErrorViewModel>(errorViewModel);
+                    _windowService.ShowDialog<ErrorViewModel>(errorViewModel);
                 }
             }
             else
             {
                 errorViewModel = new ErrorViewModel(ErrorViewModel.ErrorType.Communication);
-                tryAgain = (bool)_windowService.ShowDialog<ErrorViewModel>(errorViewModel);
-            }
-            if (tryAgain)
-            {
-                _pr2Device.PR2IO.ProgrammerClose();
-                _analyzeViewModel.StartCount((uint)_device.ConnectedDevice.Configuration.CyclesPerRevolution,
-                    _device.ConnectedDevice.Configuration.Waveform.SelectedWaveformCode,
-                    _device.ConnectedDevice.Configuration.Waveform.SelectedIndexPolarity);
-                AwaitReady(_calibrationSelection);
+                _windowService.ShowDialog<ErrorViewModel>(errorViewModel);
             }
         }
         private void RestoreMode(bool isAnalyzeMode)
@@ -608,6 +605,7 @@ namespace PAS_901.ViewModels
 
         public override void Dispose()
         {
+            _readinessCheck++;
             _cancellationTokenSource?.Dispose();
             RestoreMode(_isAnalyzeMode);
         }

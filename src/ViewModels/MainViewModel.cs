@@ -752,7 +752,11 @@ namespace PAS_901.ViewModels
                                                                                      PositionDataViewModel, directory, fileName, isEventTriggered).Result;
 
                     if(!isEventTriggered)
+                    {
+                        DiagnosticViewModel.Dispose();
                         DiagnosticViewModel = null;
+                    }
+                    PositionDataViewModel.Dispose();
                     PositionDataViewModel = null;
 
                     outputFilesList.AddRange(screenshotFiles);

@@ -26,7 +26,7 @@ namespace PAS_901.ViewModels
         // Properties
         public uint? EncoderResolution => ConnectedDevice?.Configuration?.CyclesPerRevolution ?? 0;
         public int EncoderCount => _analyzeViewModel?.PulseCount ?? 0;
-        public double EncoderDegreePerCount => 360.0 / (double)EncoderResolution;
+        public double EncoderDegreePerCount => EncoderResolution > 0 ? 360.0 / (double)EncoderResolution : 0;
         public double EncoderAngle => CalculateAngle(EncoderCount, EncoderDegreePerCount);
         public string AngleText => ConvertAngleToString(EncoderAngle);
 

@@ -1857,7 +1857,6 @@ namespace PAS_901.ViewModels
             else
             {
                 cyclesPerRevolution = uint.Parse(NewSettingsCPR);
-                _pr2Device.PR2IO.ClearCounts();
             }
 
             if (HasCommutation.Value)
@@ -1883,6 +1882,10 @@ namespace PAS_901.ViewModels
             {
                 if (_pr2Device.PR2IO.SetConfigABZ(MIDEVIO.PR2IO.CONFIG_TYPE.USER, cyclesPerRevolution, direction, gating, polarity, offsetABZ))
                 {
+                    if (NewSettingsCPR != null && NewSettingsCPR != "---")
+                    {
+                        _pr2Device.PR2IO.ClearCounts();
+                    }
                     bool isCommutationProgrammed = true;
                     if (HasCommutation.Value)
                     {
